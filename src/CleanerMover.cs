@@ -25,7 +25,7 @@ public class CleanerMover : GenericInteractive
 	private Vector3 initGlobalPos;
 	private float localX;
 
-	public readonly Mode mode = Mode.HorizontalMove;
+	public readonly ShelfObject.Mode mode = ShelfObject.Mode.HorizontalMove;
 	private Tween mover;
 
 	/// <summary>

@@ -77,9 +77,9 @@ public class DynamicBuyItemsListPanel : MonoBehaviour, IEnhancedScrollerDelegate
             }
         }
 
-        // BottleDefault means nothing is left to unlock on this page.
+        // NONE means nothing is left to unlock on this page.
         if (fixedForAddsBottles.Count == 0)
-            return EBottleType.BottleDefault;
+            return EBottleType.NONE;
 
         // The integer Random.Range excludes its upper bound, so the index is 0 to Count - 1.
         int rndIdx = UnityEngine.Random.Range(0, fixedForAddsBottles.Count);

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using HyperCasualTemplate;
 using DG.Tweening;
 
 public class LevelProgressUI : MonoBehaviour

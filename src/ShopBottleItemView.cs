@@ -111,7 +111,7 @@ public class ShopBottleItemView : MonoBehaviour, IPointerClickHandler
 		modelObj.transform.localPosition = Vector3.zero;
 
 		// Default bottle materials are not collected, so they never get tinted.
-		if (bottleType != EBottleType.DEFAULT)
+		if (bottleType != EBottleType.BottleDefault)
 		{
 			foreach (Renderer r in modelObj.GetComponentsInChildren<Renderer>())
 			{
@@ -139,7 +139,7 @@ public class ShopBottleItemView : MonoBehaviour, IPointerClickHandler
 
 	private void SetIsUnlocked(bool isUnlocked)
 	{
-		if (bottleData.bottleType == EBottleType.DEFAULT)
+		if (bottleData.bottleType == EBottleType.BottleDefault)
 		{
 			return;
 		}

@@ -1,0 +1,7 @@
+public enum EBottleGroupType
+{
+	ForCurrency,
+	ForAds,
+	Premium,
+	Unknown
+}

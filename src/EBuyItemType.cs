@@ -1,0 +1,5 @@
+public enum EBuyItemType
+{
+	RemoveAds,
+	VipAccess
+}

@@ -1,0 +1,9 @@
+public enum EScreenType
+{
+	MainMenuScreen,
+	GameOverScreen,
+	SecondChanceScreen,
+	VipReminderScreen,
+	WaitingScreen,
+	ShopScreen
+}

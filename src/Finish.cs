@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class Finish : MonoBehaviour
+{
+	void OnTriggerEnter(Collider other)
+	{
+		if (other.CompareTag("Player"))
+		{
+			GamePlayControl.Instance.FinishLevel();
+		}
+	}
+}

@@ -1,0 +1,44 @@
+// Stand-in for the Unity engine (no engine on this machine): keyboard Input; the host presses keys with Input.Press.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum KeyCode { Space = 32, LeftShift = 304 }
+
+    public static class Input
+    {
+        static readonly HashSet<KeyCode> down = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> up = new HashSet<KeyCode>();
+
+        static Input()
+        {
+            PlayerLoop.FrameUpdate += NextFrame;
+            PlayerLoop.Resetting += () => { down.Clear(); held.Clear(); up.Clear(); };
+        }
+
+        // The key goes down for the next frame and comes up in the frame after it.
+        public static void Press(KeyCode key)
+        {
+            down.Add(key);
+            held.Add(key);
+        }
+
+        public static bool GetKey(KeyCode key) { return held.Contains(key); }
+
+        public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
+
+        public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
+
+        static void NextFrame()
+        {
+            up.Clear();
+            foreach (KeyCode key in down)
+            {
+                held.Remove(key);
+                up.Add(key);
+            }
+            down.Clear();
+        }
+    }
+}
