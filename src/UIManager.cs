@@ -276,7 +276,7 @@ public class UIManager : MonoBehaviour
                 Instance.TopScreen.Hide();
 
                 // TopScreen is read again after Hide, so Hide must not change the stack.
-                Instance.screenStack.Remove(Instance.TopScreen);
+                Instance.screenStack.RemoveAt(Instance.screenStack.Count - 1);
             }
 
             if(Instance.TopScreen != null)

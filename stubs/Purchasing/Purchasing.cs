@@ -156,14 +156,10 @@ namespace UnityEngine.Purchasing
         private static readonly Dictionary<string, Purchase> owned = new Dictionary<string, Purchase>();
         private static int transactions;
 
+        // The store account outlives the app: a restart keeps what was bought.
         static UnityPurchasing()
         {
-            PlayerLoop.Resetting += () =>
-            {
-                ApprovePurchases = false;
-                owned.Clear();
-                transactions = 0;
-            };
+            PlayerLoop.Resetting += () => ApprovePurchases = false;
         }
 
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)

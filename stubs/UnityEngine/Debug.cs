@@ -25,11 +25,17 @@ namespace UnityEngine
             return message == null ? "Null" : message.ToString();
         }
 
+        static readonly object writing = new object();
+
+        // Scripts' task continuations log from other threads too: one message at a time.
         static void Write(string condition, string stackTrace, LogType type)
         {
-            string prefix = type == LogType.Log ? "" : type + ": ";
-            Console.WriteLine(prefix + condition);
-            Application.RaiseLog(condition, stackTrace, type);
+            lock (writing)
+            {
+                string prefix = type == LogType.Log ? "" : type + ": ";
+                Console.WriteLine(prefix + condition);
+                Application.RaiseLog(condition, stackTrace, type);
+            }
         }
     }
 }
