@@ -64,7 +64,7 @@ public static class GameScene
 
         BottlesSettings bottles = Bottles();
         Add<ZEnjectDefaultMonoInstaller>(context, "gameManager", manager, "gamePlayControl", gamePlay);
-        Set(gamePlay, "bottle", bottleControl, "world", world);
+        Set(gamePlay, "bottle", bottleControl);
         Set(bottleControl, "body", body, "modelRoot", Go("BottleModel", bottle.transform).transform, "box", box, "bottlesSettings", bottles);
 
         LevelColor[] colors = new LevelColor[4];
@@ -76,7 +76,7 @@ public static class GameScene
             "levelColors", new LevelColorData { configColors = colors },
             "loudspeakerSounds", new[] { AudioClip.Create("loudspeaker_music", 44100, 1, 44100, false), AudioClip.Create("loudspeaker_voice", 44100, 1, 44100, false) });
 
-        World(world, bottle.transform);
+        World(world);
 
         IAPSettings iap = ScriptableObject.CreateInstance<IAPSettings>();
         iap.buyItems = new List<BuyItemData>
@@ -122,11 +122,14 @@ public static class GameScene
         Btn("DeclineButton", gdprView.transform, gdprUI.OnDeclineBtnClick);
         GameObject warning = Ui("GdprWarning", canvas);
         GameObject warningView = Ui("GdprWarningView", warning.transform);
-        GdprWarning gdprWarning = Add<GdprWarning>(warning, "rootView", warningView);
+        Add<GdprWarning>(warning, "rootView", warningView);
         Label("GdprWarningText", warningView.transform, "You can change your choice in the settings at any time.");
 
         DebugPanel(canvas, manager, bottleControl);
 
+        Transform waitingView;
+        WaitingScreen waiting = Window<WaitingScreen>("WaitingScreen", EScreenType.WaitingScreen, "WaitingView", out waitingView);
+        Label("WaitingScreenText", waitingView, "PLEASE WAIT...");
         ScreensSettings settings = ScriptableObject.CreateInstance<ScreensSettings>();
         settings.hudPrefab = Hud(gamePlay);
         settings.screensPrefabs = new List<ScreenData>
@@ -135,7 +138,7 @@ public static class GameScene
             Data(EScreenType.GameOverScreen, GameOver()),
             Data(EScreenType.SecondChanceScreen, SecondChance()),
             Data(EScreenType.VipReminderScreen, VipReminder(iap)),
-            Data(EScreenType.WaitingScreen, Window<WaitingScreen>("WaitingScreen", EScreenType.WaitingScreen, "WaitingView", "PLEASE WAIT...")),
+            Data(EScreenType.WaitingScreen, waiting.gameObject),
             Data(EScreenType.ShopScreen, Shop(bottles)),
         };
         Set(uiManager, "screensRoot", screens, "hudRoot", hudRoot, "waitingRoot", waitingRoot, "screensSettings", settings,
@@ -144,7 +147,7 @@ public static class GameScene
 
     // ---- the world ----
 
-    static void World(WorldControl world, Transform bottle)
+    static void World(WorldControl world)
     {
         List<RoomDef> regular = new List<RoomDef>(), random = new List<RoomDef>();
         for (int i = 0; i < RegularRooms.Length; i++)
@@ -172,7 +175,7 @@ public static class GameScene
 
         Set(world, "roomsPrefabs", regular, "randomRooms", randomRooms, "emptyRoomPrefab", Room("EmptyRoom", null, false).gameObject,
             "finishRoomPrefab", Room("FinishRoom", "", true), "finishPrefab", finish.transform, "titlePrefab", title.transform,
-            "CheckpointPrefab", checkpoint.transform, "trackedObject", bottle);
+            "CheckpointPrefab", checkpoint.transform);
     }
 
     // A room from its stops: a start shelf under the spawn point, then one stop a kick further
@@ -208,7 +211,7 @@ public static class GameScene
         GameObject wall = Go("Wall", t, end / 2f, 3f, 2f);
         RoomDef def = Add<RoomDef>(room, "startPoint", Go("StartPoint", t).transform, "endPoint", Go("EndPoint", t, end).transform,
             "spawnPoint", spawn, "finishPos", finish ? Go("FinishPos", t, x, Top).transform : null, "savePoints", saves.ToArray(),
-            "canBeSpawnRoom", stops != null, "canBeLastRoom", stops != null);
+            "canBeSpawnRoom", stops != null);
         Add<RoomBlock>(room, "wallRender", Renderer(wall), "floorRender", Renderer(floor));
         if (stops != null)
         {
@@ -272,14 +275,14 @@ public static class GameScene
                 Add<SkateboardMover>(go, "thisTransform", go.transform, "destination", Go("SkateboardStop", room, x + Ride, Top).transform, "duration", 0.8f);
                 break;
             case "Vertical":
-                Set(Mover<VerticalMover>("MovingShelf", room, x, ShelfObject.Mode.VerticalMove), "minY", -0.1f, "maxY", 0.1f);
+                Set(Mover<VerticalMover>("MovingShelf", room, x), "minY", -0.1f, "maxY", 0.1f);
                 break;
             case "Cleaner":
-                CleanerMover cleaner = Mover<CleanerMover>("Cleaner", room, x, ShelfObject.Mode.HorizontalMove);
+                CleanerMover cleaner = Mover<CleanerMover>("Cleaner", room, x);
                 Set(cleaner, "cleanerHand", Go("CleanerHand", cleaner.transform, 0f, 0.3f).transform, "minX", -0.2f, "maxX", 0.2f);
                 break;
             case "Breaking":
-                Mover<BreakRightMover>("BreakingShelf", room, x, ShelfObject.Mode.BreakRight);
+                Mover<BreakRightMover>("BreakingShelf", room, x);
                 break;
             default:
                 Solid(kind, room, x);
@@ -288,13 +291,13 @@ public static class GameScene
     }
 
     // A shelf board with its mover, under the ShelfObject holder it moves around.
-    static T Mover<T>(string name, Transform room, float x, ShelfObject.Mode mode) where T : GenericInteractive
+    static T Mover<T>(string name, Transform room, float x) where T : GenericInteractive
     {
         GameObject holder = Go(name, room, x, Top - 0.1f);
         GameObject board = Solid(name + "Board", holder.transform, 0f, 0f);
         board.AddComponent<Rigidbody>().isKinematic = true;
         T mover = board.AddComponent<T>();
-        Add<ShelfObject>(holder, "mode", mode, "movers", new GenericInteractive[] { mover });
+        Add<ShelfObject>(holder, "movers", new GenericInteractive[] { mover });
         return mover;
     }
 
@@ -350,14 +353,6 @@ public static class GameScene
         return Add<T>(go, "screenType", type, "rootView", view.gameObject, "animatorUI", go.AddComponent<Animator>());
     }
 
-    static GameObject Window<T>(string name, EScreenType type, string viewName, string text) where T : WindowUI
-    {
-        Transform view;
-        T window = Window<T>(name, type, viewName, out view);
-        Label(name + "Text", view, text);
-        return window.gameObject;
-    }
-
     static GameObject MainMenu(GameManager manager, IAPManager iap)
     {
         Transform v;
@@ -399,7 +394,7 @@ public static class GameScene
         RectTransform target = Rect(Ui("GameOverGemsIcon", v, 300f, 800f));
         Set(over, "fadeAnimator", Ui("Fade", v).AddComponent<Animator>(), "btnReward", Btn("RewardButton", v, null),
             "txtHeader", Label("GameOverHeader", v, ""), "diamondsValueText", Label("GameOverGems", v, "0"),
-            "gemsLabel", Label("GemsReward", v, ""), "flyingGems", Flying(v, target), "flyingGemsTarget", target);
+            "gemsLabel", Label("GemsReward", v, ""), "flyingGems", Flying(v, target));
         return over.gameObject;
     }
 
@@ -438,7 +433,7 @@ public static class GameScene
         adsCount.SetActive(false);
         Image vipIcon = Img("VipIcon", i);
         vipIcon.gameObject.SetActive(false);
-        Add<ShopBottleItemView>(item, "modelRoot", Ui("ItemModel", i).transform, "bgImage", Img("ItemBg", i), "borderImage", Img("ItemBorder", i),
+        Add<ShopBottleItemView>(item, "modelRoot", Ui("ItemModel", i).transform, "borderImage", Img("ItemBorder", i),
             "instaIconImage", Img("InstaIcon", i), "vipIconImage", vipIcon, "adsCountRoot", adsCount, "adsCountText", adsCountText,
             "bottlesSettings", bottles);
 
@@ -468,19 +463,18 @@ public static class GameScene
             "scrollPageDots", dots, "titlesData", titles);
 
         GameObject vipItem = Ui("VipBottleItem", v);
-        Add<ShopBottleVipItemView>(vipItem, "borderImage", Img("VipItemBorder", vipItem.transform), "vipIconImage", Img("VipItemIcon", vipItem.transform),
-            "modelRoot", Ui("VipItemModel", vipItem.transform).transform, "bottlesSettings", bottles);
+        Add<ShopBottleVipItemView>(vipItem, "modelRoot", Ui("VipItemModel", vipItem.transform).transform, "bottlesSettings", bottles);
 
         Button unlock = Btn("UnlockRandomButton", v, shop.OnUnlockRandomBtnClick);
         Label("UnlockRandomPrice", unlock.transform, "1000");
         DOTweenAnimation pulse = Add<DOTweenAnimation>(unlock.gameObject, "animationType", DOTweenAnimationType.Scale, "endValueV3", new Vector3(1.1f, 1.1f, 1f),
             "duration", 0.5f, "loops", -1, "loopType", LoopType.Yoyo, "easeType", Ease.InOutSine);
         RectTransform gemsIcon = Rect(Ui("ShopGemsIcon", v, 300f, 850f));
-        Set(shop, "smallBackTransform", Rect(Ui("SmallBack", v)), "currentBottleRoot", Ui("CurrentBottle", v).transform,
+        Set(shop, "currentBottleRoot", Ui("CurrentBottle", v).transform,
             "unlockRandomButton", unlock, "unlockRandomButtonDisable", Ui("UnlockRandomDisabled", v), "unlockRandomButtonTween", pulse,
-            "giftAdsButton", Btn("GiftAdsButton", v, shop.OnGiftAdsBtnClick), "giftAdsButtonDisable", Ui("GiftAdsDisabled", v),
+            "giftAdsButton", Btn("GiftAdsButton", v, shop.OnGiftAdsBtnClick),
             "diamondsValueText", Label("ShopGems", v, "0"), "dynamicBuyItemsListPanel", list.GetComponent<DynamicBuyItemsListPanel>(),
-            "buyItemPrefab", item, "bottlesSettings", bottles, "flyingGems", Flying(v, gemsIcon));
+            "bottlesSettings", bottles, "flyingGems", Flying(v, gemsIcon));
         Btn("ShopCloseButton", v, shop.OnCloseBtnClick);
         return shop.gameObject;
     }
@@ -621,10 +615,6 @@ public static class GameScene
             for (Type type = target.GetType(); field == null && type != null; type = type.BaseType)
             {
                 field = type.GetField((string)fields[i], Fields);
-            }
-            if (field == null)
-            {
-                throw new MissingFieldException(target.GetType().Name, (string)fields[i]);
             }
             field.SetValue(target, fields[i + 1]);
         }

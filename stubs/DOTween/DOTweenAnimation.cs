@@ -39,22 +39,22 @@ namespace DG.Tweening
 
         public void DOPlay()
         {
-            tween?.Play();
+            tween.Play();
         }
 
         public void DOPause()
         {
-            tween?.Pause();
+            tween.Pause();
         }
 
         public void DORewind()
         {
-            tween?.Rewind();
+            tween.Rewind();
         }
 
         public void DORestart()
         {
-            tween?.Restart();
+            tween.Restart();
         }
     }
 }

@@ -6,7 +6,7 @@ using DG.Tweening.Plugins.Options;
 
 namespace DG.Tweening
 {
-    public enum SpiralMode { Expand, ExpandThenContract }
+    public enum SpiralMode { Expand }
 }
 
 namespace DG.Tweening.Plugins.Options
@@ -59,7 +59,7 @@ namespace DG.Tweening.Plugins
         }
 
         // endValue is the axis. The value circles the start across the axis, `frequency` radians a second, at a radius
-        // of `speed` x time (shrinking again in the second half with ExpandThenContract), drifting `depth` x time along the axis.
+        // of `speed` x time, drifting `depth` x time along the axis.
         public override Vector3 Evaluate(SpiralOptions o, Vector3 startValue, Vector3 axis, float elapsed, float duration)
         {
             float len = MathF.Sqrt(axis.x * axis.x + axis.y * axis.y + axis.z * axis.z);
@@ -77,7 +77,7 @@ namespace DG.Tweening.Plugins
             uy /= ul;
             uz /= ul;
             float vx = ny * uz - nz * uy, vy = nz * ux - nx * uz, vz = nx * uy - ny * ux;
-            float r = o.speed * (o.mode == SpiralMode.ExpandThenContract && elapsed > duration / 2 ? duration - elapsed : elapsed);
+            float r = o.speed * elapsed;
             float c = MathF.Cos(o.frequency * elapsed) * r, s = MathF.Sin(o.frequency * elapsed) * r, d = o.depth * elapsed;
             var p = new Vector3(startValue.x + ux * c + vx * s + nx * d, startValue.y + uy * c + vy * s + ny * d, startValue.z + uz * c + vz * s + nz * d);
             return o.snapping ? new Vector3(MathF.Round(p.x), MathF.Round(p.y), MathF.Round(p.z)) : p;

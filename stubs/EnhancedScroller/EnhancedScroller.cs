@@ -7,7 +7,6 @@ namespace EnhancedUI.EnhancedScroller
     public interface IEnhancedScrollerDelegate
     {
         int GetNumberOfCells(EnhancedScroller scroller);
-        float GetCellViewSize(EnhancedScroller scroller, int dataIndex);
         EnhancedScrollerCellView GetCellView(EnhancedScroller scroller, int dataIndex, int cellIndex);
     }
 
@@ -31,9 +30,6 @@ namespace EnhancedUI.EnhancedScroller
         private readonly Dictionary<EnhancedScrollerCellView, EnhancedScrollerCellView> prefabOf = new Dictionary<EnhancedScrollerCellView, EnhancedScrollerCellView>();
 
         public event ScrollerSnappedDelegate scrollerSnapped;
-
-        // How far the cells are scrolled along the scroller, in pixels.
-        public float ScrollPosition { get; private set; }
 
         public IEnhancedScrollerDelegate Delegate
         {
@@ -63,15 +59,13 @@ namespace EnhancedUI.EnhancedScroller
                 EnhancedScrollerCellView cellView = scrollerDelegate.GetCellView(this, i, i);
                 cellView.cellIndex = i;
                 cellView.dataIndex = i;
-                cellView.transform.SetParent(transform, false);
                 activeCellViews.Add(cellView);
             }
-            ScrollPosition = 0f;
         }
 
         public EnhancedScrollerCellView GetCellView(EnhancedScrollerCellView cellPrefab)
         {
-            EnhancedScrollerCellView cellView = recycledCellViews.Find(v => v != null && prefabOf[v] == cellPrefab);
+            EnhancedScrollerCellView cellView = recycledCellViews.Find(v => prefabOf[v] == cellPrefab);
             if (cellView != null)
             {
                 recycledCellViews.Remove(cellView);
@@ -79,26 +73,18 @@ namespace EnhancedUI.EnhancedScroller
                 return cellView;
             }
             cellView = Instantiate(cellPrefab, transform, false);
-            cellView.gameObject.SetActive(true);
             prefabOf[cellView] = cellPrefab;
             return cellView;
         }
 
+        // Every cell is live and nothing is drawn, so there is no scroll position to move.
         public void JumpToDataIndex(int dataIndex, float scrollerOffset = 0f, float cellOffset = 0f)
         {
-            float position = 0f;
-            for (int i = 0; i < dataIndex; i++)
-            {
-                position += scrollerDelegate.GetCellViewSize(this, i);
-            }
-            ScrollPosition = position + cellOffset * scrollerDelegate.GetCellViewSize(this, dataIndex)
-                - scrollerOffset * ((RectTransform)transform).rect.width;
         }
 
         // The host's swipe command: the scroller settles on that cell.
         public void Swipe(int dataIndex)
         {
-            JumpToDataIndex(dataIndex);
             EnhancedScrollerCellView cellView = activeCellViews.Find(v => v.dataIndex == dataIndex);
             scrollerSnapped?.Invoke(this, cellView.cellIndex, dataIndex, cellView);
         }

@@ -32,12 +32,10 @@ public static class MoPubBase
 
     public static class Consent
     {
-        public enum Status { Unknown }
+        public enum Status { }
     }
 
     public struct Reward
     {
-        public string Label;
-        public int Amount;
     }
 }

@@ -10,12 +10,7 @@ namespace PathologicalGames
 
         private void Awake()
         {
-            PoolManager.Pools.Add(this);
-        }
-
-        private void OnDestroy()
-        {
-            PoolManager.Pools.Remove(this);
+            PoolManager.Pools.pools.Add(poolName, this);
         }
     }
 
@@ -38,37 +33,10 @@ namespace PathologicalGames
             return pools.ContainsKey(poolName);
         }
 
-        internal void Add(SpawnPool pool)
+        public void Destroy(string poolName)
         {
-            if (pools.ContainsKey(pool.poolName))
-            {
-                Debug.LogError("SpawnPoolsDict: a pool named '" + pool.poolName + "' already exists");
-                return;
-            }
-            pools.Add(pool.poolName, pool);
-        }
-
-        // A pool destroyed after its name was taken again leaves the newer pool registered.
-        internal void Remove(SpawnPool pool)
-        {
-            SpawnPool registered;
-            if (pools.TryGetValue(pool.poolName, out registered) && ReferenceEquals(registered, pool))
-            {
-                pools.Remove(pool.poolName);
-            }
-        }
-
-        public bool Destroy(string poolName)
-        {
-            SpawnPool pool;
-            if (!pools.TryGetValue(poolName, out pool))
-            {
-                Debug.LogWarning("SpawnPoolsDict: no pool named '" + poolName + "'");
-                return false;
-            }
+            Object.Destroy(pools[poolName].gameObject);
             pools.Remove(poolName);
-            Object.Destroy(pool.gameObject);
-            return true;
         }
 
         public void DestroyAll()

@@ -12,9 +12,9 @@ using Newtonsoft.Json;
 namespace UnityEngine.Purchasing
 {
     public enum ProductType { Consumable, NonConsumable, Subscription }
-    public enum PurchaseProcessingResult { Complete, Pending }
-    public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
-    public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
+    public enum PurchaseProcessingResult { Complete }
+    public enum PurchaseFailureReason { PaymentDeclined }
+    public enum InitializationFailureReason { }
 
     public class GooglePlay { public const string Name = "GooglePlay"; }
     public class AppleAppStore { public const string Name = "AppleAppStore"; }
@@ -35,19 +35,17 @@ namespace UnityEngine.Purchasing
         void InitiatePurchase(Product product);
     }
 
-    public interface IStoreExtension { }
-
     public interface IExtensionProvider
     {
-        T GetExtension<T>() where T : IStoreExtension;
+        T GetExtension<T>();
     }
 
-    public interface IGooglePlayStoreExtensions : IStoreExtension
+    public interface IGooglePlayStoreExtensions
     {
         Dictionary<string, string> GetProductJSONDictionary();
     }
 
-    public interface IAppleExtensions : IStoreExtension
+    public interface IAppleExtensions
     {
         void RestoreTransactions(Action<bool> callback);
         Dictionary<string, string> GetIntroductoryPriceDictionary();
@@ -173,14 +171,6 @@ namespace UnityEngine.Purchasing
             owned.Clear();
         }
 
-        internal static void ExpireSubscriptions()
-        {
-            foreach (var purchase in owned.Values)
-            {
-                purchase.time = purchase.time.AddMonths(-1).AddDays(-1);
-            }
-        }
-
         internal static void Buy(ProductDefinition definition)
         {
             owned[definition.storeSpecificId] = new Purchase { transactionID = "GPA." + (++transactions).ToString("D4"), time = DateTime.UtcNow };
@@ -192,13 +182,10 @@ namespace UnityEngine.Purchasing
             {
                 return null;
             }
-            var developerPayload = JsonConvert.SerializeObject(new { developerPayload = "", is_free_trial = false, has_introductory_price_trial = false });
+            var developerPayload = JsonConvert.SerializeObject(new { is_free_trial = false, has_introductory_price_trial = false });
             var purchaseJson = new Dictionary<string, object>
             {
-                { "orderId", purchase.transactionID },
-                { "productId", definition.storeSpecificId },
                 { "purchaseTime", new DateTimeOffset(purchase.time).ToUnixTimeMilliseconds() },
-                { "purchaseState", 0 },
                 { "developerPayload", developerPayload }
             };
             if (definition.type == ProductType.Subscription)
@@ -240,7 +227,7 @@ namespace UnityEngine.Purchasing
             });
         }
 
-        public T GetExtension<T>() where T : IStoreExtension
+        public T GetExtension<T>()
         {
             return (T)(object)this;
         }

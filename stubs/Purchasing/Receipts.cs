@@ -8,7 +8,7 @@ using Newtonsoft.Json.Linq;
 
 namespace UnityEngine.Purchasing
 {
-    public enum Result { True, False, Unsupported }
+    public enum Result { True, False }
 
     public static class MiniJson
     {
@@ -93,17 +93,17 @@ namespace UnityEngine.Purchasing
 
 namespace UnityEngine.Purchasing.Security
 {
-    public enum GooglePurchaseState { Purchased, Cancelled, Refunded }
+    public enum GooglePurchaseState { Purchased }
 
     public class GooglePlayReceipt
     {
-        public GooglePurchaseState purchaseState { get; internal set; }
+        public GooglePurchaseState purchaseState { get; }
     }
 
     public class AppleInAppPurchaseReceipt
     {
-        public DateTime subscriptionExpirationDate { get; internal set; }
-        public DateTime cancellationDate { get; internal set; }
-        public int isFreeTrial { get; internal set; }
+        public DateTime subscriptionExpirationDate { get; }
+        public DateTime cancellationDate { get; }
+        public int isFreeTrial { get; }
     }
 }

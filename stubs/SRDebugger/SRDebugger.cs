@@ -17,8 +17,6 @@ namespace SRDebugger
     public class ConsoleEntry
     {
         public string Message;
-        public string StackTrace;
-        public LogType LogType;
     }
 }
 
@@ -42,7 +40,7 @@ namespace SRDebugger.Services
 
         private void OnLog(string condition, string stackTrace, LogType type)
         {
-            entries.Add(new ConsoleEntry { Message = condition, StackTrace = stackTrace, LogType = type });
+            entries.Add(new ConsoleEntry { Message = condition });
         }
 
         public void Dispose()

@@ -21,39 +21,28 @@ namespace MonsterLove.StateMachine
             var fsm = new StateMachine<T>();
             foreach (T state in Enum.GetValues<T>())
             {
-                fsm.Find(component, state + "_Enter", state, fsm.enters);
-                fsm.Find(component, state + "_Exit", state, fsm.exits);
+                fsm.enters[state] = Find(component, state + "_Enter");
+                fsm.exits[state] = Find(component, state + "_Exit");
             }
             return fsm;
         }
 
-        private void Find(object owner, string name, T state, Dictionary<T, Action> into)
+        private static Action Find(MonoBehaviour owner, string name)
         {
-            for (Type type = owner.GetType(); type != null; type = type.BaseType)
-            {
-                MethodInfo method = type.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
-                if (method != null)
-                {
-                    into[state] = (Action)Delegate.CreateDelegate(typeof(Action), owner, method);
-                    return;
-                }
-            }
+            MethodInfo method = owner.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            return method == null ? null : (Action)Delegate.CreateDelegate(typeof(Action), owner, method);
         }
 
         public void ChangeState(T newState)
         {
-            Action call;
-            if (hasState && exits.TryGetValue(State, out call))
+            if (hasState)
             {
-                call();
+                exits[State]?.Invoke();
             }
             LastState = State;
             State = newState;
             hasState = true;
-            if (enters.TryGetValue(newState, out call))
-            {
-                call();
-            }
+            enters[newState]?.Invoke();
             Changed?.Invoke(newState);
         }
     }

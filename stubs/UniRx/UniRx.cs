@@ -29,8 +29,6 @@ namespace UniRx
         private readonly Subject<T> changes = new Subject<T>();
         private T value;
 
-        public ReactiveProperty() { }
-
         public ReactiveProperty(T initialValue)
         {
             value = initialValue;

@@ -16,8 +16,7 @@ namespace UnityEngine
         {
             byte[] bytes = Encoding.UTF8.GetBytes(name);
             int hash = (int)(Crc32.Update(0xFFFFFFFFu, bytes, 0, bytes.Length) ^ 0xFFFFFFFFu);
-            lock (names)
-                names[hash] = name;
+            names[hash] = name;
             return hash;
         }
 
@@ -28,9 +27,7 @@ namespace UnityEngine
 
         public void SetTrigger(int id)
         {
-            string name;
-            lock (names)
-                triggers.Add(names.TryGetValue(id, out name) ? name : id.ToString());
+            triggers.Add(names[id]);
         }
 
         // No animation clips here: there is nothing to advance.
@@ -49,7 +46,7 @@ namespace UnityEngine
         private readonly List<Particle> particles = new List<Particle>();
         private bool playing;
 
-        [SerializeField] private float startLifetime = 5f;
+        const float StartLifetime = 5f;
 
         static ParticleSystem()
         {
@@ -67,7 +64,7 @@ namespace UnityEngine
         public void Emit(int count)
         {
             for (int i = 0; i < count; i++)
-                particles.Add(new Particle { position = transform.position, remainingLifetime = startLifetime });
+                particles.Add(new Particle { position = transform.position, remainingLifetime = StartLifetime });
             if (!alive.Contains(this))
                 alive.Add(this);
         }

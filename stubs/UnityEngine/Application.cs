@@ -66,20 +66,11 @@ namespace UnityEngine
 
     public static class Resources
     {
-        static readonly string[] extensions = { ".json", ".txt", ".bytes" };
-
-        // Reads Resources/<path>.<ext> beside the running assembly; null when there is none.
+        // Reads the TextAsset Resources/<path>.json beside the running assembly; null when there is none.
         public static T Load<T>(string path) where T : Object
         {
-            if (typeof(T) != typeof(TextAsset))
-                return null;
-            foreach (string ext in extensions)
-            {
-                string file = Path.Combine(AppContext.BaseDirectory, "Resources", path + ext);
-                if (File.Exists(file))
-                    return (T)(Object)new TextAsset(File.ReadAllText(file)) { name = Path.GetFileName(path) };
-            }
-            return null;
+            string file = Path.Combine(AppContext.BaseDirectory, "Resources", path + ".json");
+            return File.Exists(file) ? (T)(Object)new TextAsset(File.ReadAllText(file)) : null;
         }
     }
 }

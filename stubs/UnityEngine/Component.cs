@@ -9,8 +9,17 @@ namespace UnityEngine
         public bool CompareTag(string tag) { return gameObject.CompareTag(tag); }
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
         public T[] GetComponents<T>() { return gameObject.GetComponents<T>(); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentsInChildren<T>(includeInactive); }
-        public T GetComponentInParent<T>() { return gameObject.GetComponentInParent<T>(); }
+
+        public T GetComponentInParent<T>()
+        {
+            for (Transform t = transform; t is object; t = t.parentTransform)
+            {
+                T found = t.gameObject.GetComponent<T>();
+                if (found is object)
+                    return found;
+            }
+            return default(T);
+        }
     }
 
     public class Behaviour : Component

@@ -9,11 +9,10 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         internal bool registered;
 
+        // UI objects are made with typeof(RectTransform).
         public GameObject(string name, params Type[] components) : this(name, Array.IndexOf(components, typeof(RectTransform)) >= 0)
         {
             PlayerLoop.Register(this);
-            foreach (Type type in components)
-                AddComponent(type);
         }
 
         // Not yet in the scene: Instantiate builds clones with this.
@@ -25,7 +24,6 @@ namespace UnityEngine
         }
 
         public Transform transform { get; private set; }
-        public GameObject gameObject { get { return this; } }
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
         public bool activeSelf { get; internal set; } = true;
@@ -52,13 +50,9 @@ namespace UnityEngine
 
         public bool CompareTag(string tag) { return this.tag == tag; }
 
-        public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
-
-        public Component AddComponent(Type type)
+        public T AddComponent<T>() where T : Component
         {
-            if (typeof(Transform).IsAssignableFrom(type))
-                return transform;
-            var component = (Component)Activator.CreateInstance(type, true);
+            var component = (T)Activator.CreateInstance(typeof(T), true);
             Attach(component);
             Serializer.FillDefaults(component, 0);
             PlayerLoop.Added(component);
@@ -95,17 +89,6 @@ namespace UnityEngine
             if (includeInactive || activeInHierarchy)
                 Collect(list, includeInactive);
             return list.ToArray();
-        }
-
-        public T GetComponentInParent<T>()
-        {
-            for (Transform t = transform; t is object; t = t.parentTransform)
-            {
-                T found = t.gameObject.GetComponent<T>();
-                if (found is object)
-                    return found;
-            }
-            return default(T);
         }
 
         void Collect<T>(List<T> list, bool includeInactive)

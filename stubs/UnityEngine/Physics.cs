@@ -3,12 +3,11 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
+    public enum ForceMode { Impulse = 1, Acceleration = 5 }
 
     public class Rigidbody : Component
     {
         [SerializeField] private bool kinematic;
-        [SerializeField] private float bodyMass = 1f;
 
         public bool isKinematic { get { return kinematic; } set { kinematic = value; } }
         public Vector3 velocity { get; set; }
@@ -19,30 +18,23 @@ namespace UnityEngine
         public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
 
         public void ResetInertiaTensor() { inertiaTensorRotation = Quaternion.identity; }
-        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) { velocity += Change(force, mode); }
-        public void AddForce(float x, float y, float z, ForceMode mode = ForceMode.Force) { AddForce(new Vector3(x, y, z), mode); }
-        public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force) { angularVelocity += Change(torque, mode); }
+        public void AddForce(Vector3 force, ForceMode mode) { velocity += Change(force, mode); }
+        public void AddForce(float x, float y, float z, ForceMode mode) { AddForce(new Vector3(x, y, z), mode); }
+        public void AddTorque(Vector3 torque, ForceMode mode) { angularVelocity += Change(torque, mode); }
         public void MovePosition(Vector3 position) { this.position = position; }
         public void MoveRotation(Quaternion rotation) { this.rotation = rotation; }
 
-        Vector3 Change(Vector3 force, ForceMode mode)
+        // Mass 1: an impulse is the change of velocity itself.
+        static Vector3 Change(Vector3 force, ForceMode mode)
         {
-            switch (mode)
-            {
-                case ForceMode.Force: return force * Time.fixedDeltaTime / bodyMass;
-                case ForceMode.Acceleration: return force * Time.fixedDeltaTime;
-                case ForceMode.Impulse: return force / bodyMass;
-                default: return force;
-            }
+            return mode == ForceMode.Acceleration ? force * Time.FixedStep : force;
         }
     }
 
     public class Collider : Component
     {
-        [SerializeField] private bool colliderEnabled = true;
         [SerializeField] private bool trigger;
 
-        public bool enabled { get { return colliderEnabled; } set { colliderEnabled = value; } }
         public bool isTrigger { get { return trigger; } set { trigger = value; } }
     }
 
@@ -109,7 +101,7 @@ namespace UnityEngine
                     body.position += body.velocity * dt;
             var boxes = new List<BoxCollider>();
             foreach (Collider c in colliders)
-                if (c is BoxCollider box && c.enabled && !c.destroyed && c.gameObject.registered
+                if (c is BoxCollider box && !c.destroyed && c.gameObject.registered
                     && c.gameObject.layer != 9 && c.gameObject.activeInHierarchy)
                     boxes.Add(box);
             var now = new Dictionary<long, Contact>();

@@ -40,7 +40,6 @@ namespace UnityEngine
 
         // Every live GameObject in creation order, prefabs under inactive holders too.
         public static IReadOnlyList<GameObject> Objects { get { return objects; } }
-        public static bool Paused { get { return paused; } }
 
         public static void LoadScene(Assembly game)
         {
@@ -85,9 +84,9 @@ namespace UnityEngine
             Time.inFixedStep = true;
             try
             {
-                for (; fixedTime >= Time.fixedDeltaTime - 1e-6; fixedTime -= Time.fixedDeltaTime)
+                for (; fixedTime >= Time.FixedStep - 1e-6; fixedTime -= Time.FixedStep)
                 {
-                    PhysicsStep.Step(Time.fixedDeltaTime, bodies, colliders);
+                    PhysicsStep.Step(Time.FixedStep, bodies, colliders);
                     Broadcast("FixedUpdate");
                 }
             }
@@ -382,7 +381,6 @@ namespace UnityEngine
             c.frame = Time.frameCount + 1;
             c.due = yielded is WaitForSeconds wait ? Time.now + wait.seconds : 0;
             c.endOfFrame = yielded is WaitForEndOfFrame;
-            c.waitFor = yielded as Coroutine;
         }
 
         static void RunCoroutines(bool endOfFrame)
@@ -393,7 +391,7 @@ namespace UnityEngine
                     continue;
                 if (c.owner.destroyed)
                     c.done = true;
-                else if (endOfFrame || Time.frameCount >= c.frame && Time.now >= c.due - 1e-9 && (c.waitFor == null || c.waitFor.done))
+                else if (endOfFrame || Time.frameCount >= c.frame && Time.now >= c.due - 1e-9)
                     Advance(c);
             }
             coroutines.RemoveAll(c => c.done);

@@ -27,7 +27,7 @@ namespace UnityEngine
                     if (string.IsNullOrEmpty(path))
                         path = "playerprefs.json";
                     values = File.Exists(path)
-                        ? JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(path)) ?? new Dictionary<string, string>()
+                        ? JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(path))
                         : new Dictionary<string, string>();
                 }
                 return values;

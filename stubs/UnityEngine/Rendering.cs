@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine (no engine on this machine): colours, materials, renderers, lights, cameras, clips and textures; nothing is drawn.
 using System;
-using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 
@@ -11,19 +10,14 @@ namespace UnityEngine
     {
         public float r, g, b, a;
 
-        public Color(float r, float g, float b, float a = 1f)
+        public Color(float r, float g, float b)
         {
-            this.r = r; this.g = g; this.b = b; this.a = a;
+            this.r = r; this.g = g; this.b = b; a = 1f;
         }
 
         public static Color white { get { return new Color(1f, 1f, 1f); } }
         public static Color black { get { return new Color(0f, 0f, 0f); } }
         public static Color blue { get { return new Color(0f, 0f, 1f); } }
-
-        public override string ToString()
-        {
-            return string.Format(CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);
-        }
     }
 
     public class Material : Object
@@ -59,9 +53,7 @@ namespace UnityEngine
             {
                 if (!ownMaterial)
                 {
-                    Material copy = m_SharedMaterial != null ? new Material(m_SharedMaterial) : new Material();
-                    copy.name = copy.name + " (Instance)";
-                    m_SharedMaterial = copy;
+                    m_SharedMaterial = m_SharedMaterial != null ? new Material(m_SharedMaterial) : new Material();
                     ownMaterial = true;
                 }
                 return m_SharedMaterial;
@@ -78,15 +70,12 @@ namespace UnityEngine
         public float fieldOfView { get; set; } = 60f;
     }
 
+    // No sound is played here: a clip is its name.
     public class AudioClip : Object
     {
-        public int samples { get; private set; }
-        public int channels { get; private set; }
-        public int frequency { get; private set; }
-
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
-            return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
+            return new AudioClip { name = name };
         }
     }
 
@@ -95,9 +84,7 @@ namespace UnityEngine
     public class Texture2D : Object
     {
         readonly byte[] pixels;
-
-        public int width { get; private set; }
-        public int height { get; private set; }
+        readonly int width, height;
 
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
         {
@@ -106,13 +93,8 @@ namespace UnityEngine
             pixels = new byte[width * height * 3];
         }
 
-        // Copies the frame's region into the texture at (destX, destY); the headless frame is black.
-        public void ReadPixels(Rect source, int destX, int destY)
-        {
-            int x0 = Math.Max(0, destX), x1 = Math.Min(width, destX + (int)source.width);
-            for (int y = Math.Max(0, destY); y < Math.Min(height, destY + (int)source.height) && x1 > x0; y++)
-                Array.Clear(pixels, (y * width + x0) * 3, (x1 - x0) * 3);
-        }
+        // Copies the frame's region into the texture: the headless frame is black, as a new texture already is.
+        public void ReadPixels(Rect source, int destX, int destY) { }
 
         // Uploads to the graphics card in Unity; there is none here.
         public void Apply() { }

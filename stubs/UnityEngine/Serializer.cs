@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
@@ -14,17 +13,8 @@ namespace UnityEngine
 
         internal static Object Instantiate(Object original, Transform parent, bool worldPositionStays)
         {
-            if (!original)
-                throw new ArgumentException("The Object you want to instantiate is null.");
             var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
-            GameObject root = original is Component component ? component.gameObject : original as GameObject;
-            if (root is null)
-            {
-                var copy = (Object)New(original.GetType());
-                CopyFields(original, copy, map, 0);
-                copy.name = original.name + "(Clone)";
-                return copy;
-            }
+            GameObject root = original is Component component ? component.gameObject : (GameObject)original;
             GameObject clone = CloneTree(root, map);
             clone.name = root.name + "(Clone)";
             foreach (KeyValuePair<object, object> pair in map)
@@ -130,8 +120,7 @@ namespace UnityEngine
 
         static object New(Type type)
         {
-            return type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
-                ? Activator.CreateInstance(type, true) : RuntimeHelpers.GetUninitializedObject(type);
+            return Activator.CreateInstance(type, true);
         }
 
         // Unity's rule: public or [SerializeField]; not static, readonly or [NonSerialized]; of a type it serializes.
@@ -140,8 +129,7 @@ namespace UnityEngine
             if (fieldCache.TryGetValue(type, out FieldInfo[] cached))
                 return cached;
             var found = new List<FieldInfo>();
-            for (Type t = type; t != null && t != typeof(object) && t != typeof(Object) && t != typeof(Component)
-                && t != typeof(Behaviour) && t != typeof(MonoBehaviour) && t != typeof(ScriptableObject); t = t.BaseType)
+            for (Type t = type; t != null; t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     if ((f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false) && Serializable(f.FieldType))
                         found.Add(f);
@@ -151,7 +139,7 @@ namespace UnityEngine
         static bool Serializable(Type type)
         {
             if (type.IsArray)
-                return type.GetArrayRank() == 1 && Serializable(type.GetElementType());
+                return Serializable(type.GetElementType());
             if (IsList(type))
                 return Serializable(type.GetGenericArguments()[0]);
             return type.IsPrimitive || type.IsEnum || type == typeof(string) || typeof(Object).IsAssignableFrom(type)

@@ -3,25 +3,23 @@ namespace UnityEngine
 {
     public static class Time
     {
-        internal const float FrameStep = 1f / 60f;
+        internal const float FrameStep = 1f / 60f, FixedStep = 0.02f;
         internal static double now, realNow;
         internal static bool inFixedStep;
 
         public static float timeScale { get; set; } = 1f;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
         public static int frameCount { get; internal set; }
         public static float time { get { return (float)now; } }
         public static float realtimeSinceStartup { get { return (float)realNow; } }
 
         // Inside FixedUpdate (and physics) this is the fixed step, as in Unity.
-        public static float deltaTime { get { return inFixedStep ? fixedDeltaTime : FrameStep * timeScale; } }
+        public static float deltaTime { get { return inFixedStep ? FixedStep : FrameStep * timeScale; } }
 
         internal static void Reset()
         {
             now = realNow = 0;
             frameCount = 0;
             timeScale = 1f;
-            fixedDeltaTime = 0.02f;
             inFixedStep = false;
         }
     }

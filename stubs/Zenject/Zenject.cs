@@ -6,7 +6,6 @@ using UnityEngine;
 
 namespace Zenject
 {
-    [AttributeUsage(AttributeTargets.Field)]
     public class InjectAttribute : Attribute
     {
     }
@@ -23,19 +22,11 @@ namespace Zenject
 
         public void Inject(object injectable)
         {
-            for (Type type = injectable.GetType(); type != null; type = type.BaseType)
+            foreach (FieldInfo field in injectable.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
             {
-                foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                if (field.IsDefined(typeof(InjectAttribute)))
                 {
-                    if (field.IsDefined(typeof(InjectAttribute)))
-                    {
-                        object instance;
-                        if (!instances.TryGetValue(field.FieldType, out instance))
-                        {
-                            throw new InvalidOperationException("Zenject: nothing bound for " + field.FieldType.Name + " (" + type.Name + "." + field.Name + ")");
-                        }
-                        field.SetValue(injectable, instance);
-                    }
+                    field.SetValue(injectable, instances[field.FieldType]);
                 }
             }
         }
@@ -64,20 +55,20 @@ namespace Zenject
 
     public class SceneContext : MonoBehaviour
     {
-        public DiContainer Container { get; } = new DiContainer();
+        private readonly DiContainer container = new DiContainer();
 
         private void Awake()
         {
             foreach (MonoInstaller installer in GetComponents<MonoInstaller>())
             {
-                installer.Container = Container;
+                installer.Container = container;
                 installer.InstallBindings();
             }
             foreach (GameObject go in PlayerLoop.Objects)
             {
                 foreach (MonoBehaviour behaviour in go.GetComponents<MonoBehaviour>())
                 {
-                    Container.Inject(behaviour);
+                    container.Inject(behaviour);
                 }
             }
         }

@@ -18,7 +18,7 @@ namespace UnityEngine.Events
         }
 
         [SerializeField] private List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
-        private List<UnityAction> runtimeCalls;
+        private readonly List<UnityAction> runtimeCalls = new List<UnityAction>();
 
         // What the editor's scene wiring does: a call kept as target + method name, so a clone of the
         // hierarchy calls its own copy of the target.
@@ -29,7 +29,7 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction call)
         {
-            (runtimeCalls ?? (runtimeCalls = new List<UnityAction>())).Add(call);
+            runtimeCalls.Add(call);
         }
 
         public void Invoke()
@@ -49,9 +49,8 @@ namespace UnityEngine.Events
                     }
                 }
             }
-            if (runtimeCalls != null)
-                foreach (UnityAction call in runtimeCalls.ToArray())
-                    call();
+            foreach (UnityAction call in runtimeCalls.ToArray())
+                call();
         }
     }
 }
