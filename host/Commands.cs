@@ -47,10 +47,14 @@ public static class Commands
                 return "";
             case "swipe":
                 return Swipe(arg);
+            case "key":
+                return Key(arg);
+            case "tweak":
+                return Tweak(arg);
             case "show":
                 return string.Join("\n", Show());
             default:
-                return "unknown command: " + parts[0] + " (click NAME, wait SECONDS, pause, resume, swipe N, show)";
+                return "unknown command: " + parts[0] + " (click NAME, wait SECONDS, pause, resume, swipe N, key NAME [SECONDS], tweak NAME VALUE, show)";
         }
     }
 
@@ -126,15 +130,63 @@ public static class Commands
             EnhancedScroller scroller = go.GetComponent<EnhancedScroller>();
             if (scroller != null && go.activeInHierarchy)
             {
-                Tap(() => scroller.Swipe(index));
-                return "";
+                string answer = "";
+                Tap(() => answer = scroller.Swipe(index) ? "" : "no page " + index);
+                return answer;
             }
         }
         return "no scroller on screen";
     }
 
     /// <summary>
-    /// The screen as a player reads it: every active Text, and the filled bars as percentages.
+    /// The key goes down; with seconds it is held that long while frames run. Then it is let go.
+    /// </summary>
+    public static string Key(string arg)
+    {
+        string[] parts = arg.Split(' ', System.StringSplitOptions.RemoveEmptyEntries);
+        KeyCode key;
+        float seconds = 0f;
+        if (parts.Length == 0 || !System.Enum.TryParse(parts[0], out key) || !System.Enum.IsDefined(key)
+            || parts.Length > 1 && !float.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out seconds))
+        {
+            return "key: Space or LeftShift expected, then seconds";
+        }
+        Input.Press(key);
+        PlayerLoop.Run(seconds);
+        Input.Release(key);
+        return "";
+    }
+
+    /// <summary>
+    /// Types a value into the field of the tweaks panel's value named name.
+    /// </summary>
+    public static string Tweak(string arg)
+    {
+        string[] parts = arg.Split(' ', System.StringSplitOptions.RemoveEmptyEntries);
+        float value;
+        if (parts.Length != 2 || !float.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out value))
+        {
+            return "tweak: name and value expected";
+        }
+        foreach (GameObject go in PlayerLoop.Objects)
+        {
+            TweakableFloat tweak = go.GetComponent<TweakableFloat>();
+            if (tweak != null && Name(go) == parts[0])
+            {
+                if (!go.activeInHierarchy)
+                {
+                    return parts[0] + " is hidden";
+                }
+                tweak.FloatValue.Value = value;
+                return "";
+            }
+        }
+        return "nothing named " + parts[0];
+    }
+
+    /// <summary>
+    /// The screen as a player reads it: every active Text, the filled bars as percentages, and the
+    /// x of the bottle and of the live camera.
     /// </summary>
     public static List<string> Show()
     {
@@ -153,6 +205,10 @@ public static class Commands
             if (image != null && GameScene.FilledImages.Contains(Name(go)))
             {
                 lines.Add(Name(go) + ": " + (int)(image.fillAmount * 100f) + "%");
+            }
+            if (go.CompareTag("Player") || go.GetComponent<Camera>() != null)
+            {
+                lines.Add(Name(go) + ": x " + go.transform.position.x.ToString("F2", CultureInfo.InvariantCulture));
             }
         }
         return lines;

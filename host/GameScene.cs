@@ -56,6 +56,7 @@ public static class GameScene
         GameObject bottle = Go("Bottle", null, 0f, 5f);
         bottle.tag = "Player";
         Rigidbody body = bottle.AddComponent<Rigidbody>();
+        body.useGravity = false; // BottleControl adds its own
         BoxCollider box = Box(bottle, 0.4f, 1f, 0.4f);
         BottleControl bottleControl = bottle.AddComponent<BottleControl>();
         UIManager uiManager = Go("UIManager").AddComponent<UIManager>();
@@ -123,7 +124,8 @@ public static class GameScene
         GameObject warning = Ui("GdprWarning", canvas);
         GameObject warningView = Ui("GdprWarningView", warning.transform);
         Add<GdprWarning>(warning, "rootView", warningView);
-        Label("GdprWarningText", warningView.transform, "You can change your choice in the settings at any time.");
+        Label("GdprWarningText", warningView.transform, "You declined the use of your data.");
+        Btn("WarningOkButton", warningView.transform, null).onClick.AddListener(() => warningView.SetActive(false));
 
         DebugPanel(canvas, manager, bottleControl);
 
@@ -366,8 +368,9 @@ public static class GameScene
 
         GameObject panel = Ui("SettingsPanel", v);
         Transform p = panel.transform;
-        SettingsPanel settings = Add<SettingsPanel>(panel, "settingsBg", Rect(Ui("SettingsBg", p, 0f, 0f, 45f, 300f)),
-            "soundButtonTransform", Ui("SoundButton", p).transform, "vibroButtonTransform", Ui("VibroButton", p).transform,
+        SettingsPanel settings = panel.AddComponent<SettingsPanel>();
+        Set(settings, "settingsBg", Rect(Ui("SettingsBg", p, 0f, 0f, 45f, 300f)),
+            "soundButtonTransform", Btn("SoundButton", p, settings.OnSoundBtnClick).transform, "vibroButtonTransform", Ui("VibroButton", p).transform,
             "restorePurchaseButtonTransform", Btn("RestoreButton", p, iap.RestorePurchases).transform);
         panel.SetActive(false);
         Btn("SettingsButton", v, settings.ChangeSate);

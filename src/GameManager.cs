@@ -103,6 +103,8 @@ public class GameManager : MonoBehaviour
         fsm.Changed += Fsm_Changed;
 
         gameData = GameData.Instance;
+        gameData.OnSoundStateChanged += UpdateSound;
+        UpdateSound();
 
         gamePlay.StateChangeAsObservable().Subscribe(OnGamePlayChange);
 
@@ -140,6 +142,11 @@ public class GameManager : MonoBehaviour
             loudspeakersEnabled = false;
             StartCoroutine(EnableLoudspekaers());
         }
+    }
+
+    void UpdateSound()
+    {
+        MasterAudio.MixerMuted = !GameData.Instance.SoundIsOn;
     }
 
     IEnumerator EnableLoudspekaers()

@@ -11,8 +11,16 @@ public class MainMenuScreen : WindowUI
         UIManager.ShowScreen(EScreenType.ShopScreen);
     }
 
+    /// <summary>
+    /// Without VIP the button offers it, as a premium bottle in the shop does.
+    /// </summary>
     public void OnVipModeBtnClick()
     {
+        if (!GameData.Instance.IsVip)
+        {
+            UIManager.ShowScreen(EScreenType.VipReminderScreen);
+            return;
+        }
         GameData.Instance.VipModeEnabled = !GameData.Instance.VipModeEnabled;
         GameData.Instance.Save();
     }

@@ -38,6 +38,12 @@ public class SettingsPanel : MonoBehaviour
 
 	}
 
+	public void OnSoundBtnClick()
+	{
+		GameData.Instance.SoundIsOn = !GameData.Instance.SoundIsOn;
+		GameData.Instance.Save();
+	}
+
 	public void ChangeSate()
 	{
 		// Clicks during an animation are ignored, so show and hide cannot overlap.

@@ -98,26 +98,34 @@ public class PlayTests : GameTest
         Assert.Equal(Bar(2f * GameScene.Step), Text("ProgressBar"));
     }
 
+    // On level 6 the crash lands on the seam of two rooms' floors: it touches both, and dies once.
     [Fact]
     public void DoubleTapCrashesShowsPercentAndTapRestarts()
     {
+        GameData.Instance.CurrentLevel = 5;
+        GameData.Instance.Save();
+        Restart();
         Vector3 start = Bottle.transform.position;
         Click("Backdrop");
         Wait(1.3f);
         Click("PlayBackdrop");
-        Wait(0.3f);
+        Wait(1.3f);
+        Click("PlayBackdrop");
+        Wait(0.2f);
         Click("PlayBackdrop");
         Wait(2f);
-        Assert.True(Logged("Bottle died"));
+        Assert.InRange(Bottle.transform.position.x - World.Rooms[2].startPoint.position.x, -0.2f, 0.2f);
+        Assert.Equal(1, log.Count(l => l == "Bottle died"));
+        Assert.Equal(1, GameData.Instance.GamesPlayed);
         string bar = Text("ProgressBar");
-        Assert.NotEqual(Bar(GameScene.Step), bar);
+        Assert.NotEqual("0%", bar);
         Assert.Equal(bar + " COMPLETED", Text("GameOverHeader"));
 
         Click("GameOverPanel");
         Assert.Null(Text("GameOverHeader"));
         Assert.Null(Text("LevelCurrent"));
         Assert.Equal("TAP TO PLAY", Text("TapToPlay"));
-        Assert.Equal(0, GameData.Instance.CurrentLevel);
+        Assert.Equal(5, GameData.Instance.CurrentLevel);
         Near(start, Bottle.transform.position);
         Click("Backdrop");
         Wait(0.1f);

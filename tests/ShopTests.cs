@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using DarkTonic.MasterAudio;
 using Facebook.Unity;
 using GameAnalyticsSDK;
 using Newtonsoft.Json;
@@ -49,6 +50,7 @@ public class ShopTests : GameTest
         PlayerLoop.Resume();
         Assert.True(GameData.Instance.IsBottleUnlocked(EBottleType.Bottle17));
 
+        Assert.Equal("no page 7", Commands.Run("swipe 7"));
         Commands.Run("swipe 3");
         Wait(0.1f);
         Click("BottlePremium1");
@@ -72,6 +74,23 @@ public class ShopTests : GameTest
         Click("SettingsButton");
         Wait(0.5f);
         Assert.Equal("RestoreButton is hidden", Commands.Click("RestoreButton"));
+
+        // The sound button mutes the game, and it stays muted after a restart until tapped again.
+        Click("SettingsButton");
+        Wait(0.5f);
+        Click("SoundButton");
+        log.Clear();
+        Click("Backdrop");
+        Wait(1.3f);
+        Assert.DoesNotContain(log, l => l.StartsWith("[MasterAudio] play"));
+        Restart();
+        Assert.False(GameData.Instance.SoundIsOn);
+        Assert.Empty(MasterAudio.Playing);
+        Click("SettingsButton");
+        Wait(0.5f);
+        Click("SoundButton");
+        Click("Backdrop");
+        Assert.Contains("bottle_jump", MasterAudio.Playing);
     }
 
     [Fact]
@@ -79,6 +98,8 @@ public class ShopTests : GameTest
     {
         Click("DeclineButton");
         Assert.NotNull(Text("GdprWarningText"));
+        Click("WarningOkButton");
+        Assert.Null(Text("GdprWarningText"));
         Assert.False(GameData.Instance.AnalyticsConsent || GameData.Instance.AdvertisingConsent);
         Assert.Empty(BaseTenjin.Sent);
 

@@ -130,8 +130,9 @@ public class WorldTests : GameTest
         Assert.Equal("MicrowaveOff", microwave.sharedMaterial.name);
         Assert.False(toastBody.isKinematic);
         Assert.Equal(LayerMask.NameToLayer("Default"), toast.gameObject.layer);
-        Assert.NotEqual(toastAt, toast.localPosition);
+        Assert.True(toast.localPosition.y > toastAt.y);
         Kick();
+        Assert.True(toast.localPosition.y < toastAt.y); // it came back down
         Assert.Equal(new[] { "Loudspeaker" }, Find("Loudspeaker").GetComponent<Animator>().Triggers);
         Assert.Contains(MasterAudio.Playing, s => s.StartsWith("loudspeaker_"));
         Kick();
@@ -214,6 +215,12 @@ public class WorldTests : GameTest
     public void CameraFollowsForwardOnlyButBothWaysInVipMode()
     {
         Transform rig = CameraFollow.Instance.transform;
+        GameObject standard = PlayerLoop.Objects.First(g => g.name == "MainCamera"), vip = PlayerLoop.Objects.First(g => g.name == "VipCamera");
+        // Without VIP the VIP-mode button offers VIP and switches nothing.
+        Click("VipModeButton");
+        Assert.Equal("VIP ACCESS", Text("VipTitle"));
+        Assert.True(standard.activeSelf && !vip.activeSelf && !GameData.Instance.VipModeEnabled);
+        Click("VipCloseButton");
         UnityEngine.Purchasing.UnityPurchasing.ApprovePurchases = true;
         Click("ShopButton");
         Wait(0.1f);
@@ -235,7 +242,6 @@ public class WorldTests : GameTest
         Crash();
         Click("GameOverPanel");
 
-        GameObject standard = PlayerLoop.Objects.First(g => g.name == "MainCamera"), vip = PlayerLoop.Objects.First(g => g.name == "VipCamera");
         Assert.True(standard.activeSelf && !vip.activeSelf);
         Click("VipModeButton");
         Assert.True(vip.activeSelf && !standard.activeSelf);
@@ -262,13 +268,29 @@ public class WorldTests : GameTest
         Assert.True(SRDebug.IsInitialized);
         Assert.Contains(SRServiceManager.GetService<IConsoleService>().AllEntries, e => e.Message == "Ads Controller Awake");
 
+        // The debug keys: Space kicks; LeftShift held slows time to a hundredth, let go it runs again.
+        Click("Backdrop");
+        Wait(1.3f);
+        Commands.Run("key Space");
+        Wait(1.3f);
+        Assert.Equal(2, BottleControl.Instance.TotalLanded);
+        Click("PlayBackdrop");
+        float x = Bottle.x;
+        Commands.Run("key LeftShift 1");
+        Assert.InRange(Bottle.x - x, 0f, 0.1f);
+        Wait(1.3f);
+        Assert.Equal(3, BottleControl.Instance.TotalLanded);
+        Crash();
+        Click("GameOverPanel");
+
         Click("TweaksButton");
+        Assert.Equal("nothing named Tweak_nothing", Commands.Run("tweak Tweak_nothing 1"));
         Click("LevelUpButton");
         Click("LevelUpButton");
         Click("LevelUpButton");
         Click("LevelDownButton");
         Assert.Equal(2, GameData.Instance.CurrentLevel);
-        Tweak("verticalSpeed").Value = 8f;
+        Commands.Run("tweak Tweak_verticalSpeed 8");
         Click("Backdrop");
         Wait(0.05f);
         Assert.Equal("3", Text("LevelCurrent"));
@@ -280,6 +302,7 @@ public class WorldTests : GameTest
         Assert.Equal(0, GameData.Instance.CurrentLevel);
         Click("TweaksCloseButton");
         Assert.Null(Text("RigidBodyInfo"));
+        Assert.Equal("Tweak_verticalSpeed is hidden", Commands.Run("tweak Tweak_verticalSpeed 1"));
 
         BugReportScreenshotUtil.ScreenshotData = null;
         GameManager.Instance.StartCoroutine(BugReportScreenshotUtil.ScreenshotCaptureCo());

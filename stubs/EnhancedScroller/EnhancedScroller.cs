@@ -82,11 +82,16 @@ namespace EnhancedUI.EnhancedScroller
         {
         }
 
-        // The host's swipe command: the scroller settles on that cell.
-        public void Swipe(int dataIndex)
+        // The host's swipe command: the scroller settles on that cell, if there is one.
+        public bool Swipe(int dataIndex)
         {
             EnhancedScrollerCellView cellView = activeCellViews.Find(v => v.dataIndex == dataIndex);
+            if (cellView == null)
+            {
+                return false;
+            }
             scrollerSnapped?.Invoke(this, cellView.cellIndex, dataIndex, cellView);
+            return true;
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Master Audio (asset-store package, not on this machine): the audio device; logs what starts and stops.
+// Stand-in for Master Audio (asset-store package, not on this machine): the audio device; logs what starts and stops; muted, it plays nothing.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -18,6 +18,8 @@ namespace DarkTonic.MasterAudio
 
         public static MasterAudio Instance { get; private set; }
 
+        public static bool MixerMuted { get; set; }
+
         static MasterAudio()
         {
             PlayerLoop.Resetting += () =>
@@ -25,6 +27,7 @@ namespace DarkTonic.MasterAudio
                 playing.Clear();
                 playingAt.Clear();
                 Instance = null;
+                MixerMuted = false;
             };
         }
 
@@ -60,6 +63,10 @@ namespace DarkTonic.MasterAudio
 
         static void Play(string sType, Transform at)
         {
+            if (MixerMuted)
+            {
+                return;
+            }
             Debug.Log("[MasterAudio] play " + sType + (at != null ? " at " + at.name : ""));
             playing.Add(sType);
             playingAt.Add(at);

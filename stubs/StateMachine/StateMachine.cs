@@ -1,4 +1,4 @@
-// Stand-in for MonsterLove.StateMachine (asset-store package, not on this machine): calls the owner's {State}_Enter / {State}_Exit methods.
+// Stand-in for MonsterLove.StateMachine (asset-store package, not on this machine): calls the owner's {State}_Enter / {State}_Exit methods; a change to the current state does nothing.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -37,6 +37,10 @@ namespace MonsterLove.StateMachine
         {
             if (hasState)
             {
+                if (EqualityComparer<T>.Default.Equals(State, newState))
+                {
+                    return;
+                }
                 exits[State]?.Invoke();
             }
             LastState = State;

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (no engine on this machine): keyboard Input; the host presses keys with Input.Press.
+// Stand-in for the Unity engine (no engine on this machine): keyboard Input; the host presses keys with Input.Press and lets them go with Input.Release.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -17,11 +17,17 @@ namespace UnityEngine
             PlayerLoop.Resetting += () => { down.Clear(); held.Clear(); up.Clear(); };
         }
 
-        // The key goes down for the next frame and comes up in the frame after it.
+        // The key is down in the next frame and held until it is let go; it is up in the frame after that.
         public static void Press(KeyCode key)
         {
             down.Add(key);
             held.Add(key);
+        }
+
+        public static void Release(KeyCode key)
+        {
+            held.Remove(key);
+            up.Add(key);
         }
 
         public static bool GetKey(KeyCode key) { return held.Contains(key); }
@@ -33,11 +39,6 @@ namespace UnityEngine
         static void NextFrame()
         {
             up.Clear();
-            foreach (KeyCode key in down)
-            {
-                held.Remove(key);
-                up.Add(key);
-            }
             down.Clear();
         }
     }

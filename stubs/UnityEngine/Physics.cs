@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (no engine on this machine): plain physics of axis-aligned boxes, no rotation, no built-in gravity.
+// Stand-in for the Unity engine (no engine on this machine): plain physics of axis-aligned boxes, no rotation; gravity for bodies that use it.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -8,8 +8,10 @@ namespace UnityEngine
     public class Rigidbody : Component
     {
         [SerializeField] private bool kinematic;
+        [SerializeField] private bool gravity = true;
 
         public bool isKinematic { get { return kinematic; } set { kinematic = value; } }
+        public bool useGravity { get { return gravity; } set { gravity = value; } }
         public Vector3 velocity { get; set; }
         public Vector3 angularVelocity { get; set; }
         public float maxAngularVelocity { get; set; } = 7f;
@@ -82,6 +84,7 @@ namespace UnityEngine
     static class PhysicsStep
     {
         const float Touch = 1e-4f;
+        static readonly Vector3 Gravity = new Vector3(0f, -9.81f, 0f);
 
         class Contact
         {
@@ -98,7 +101,11 @@ namespace UnityEngine
         {
             foreach (Rigidbody body in bodies.ToArray())
                 if (Dynamic(body))
+                {
+                    if (body.useGravity)
+                        body.velocity += Gravity * dt;
                     body.position += body.velocity * dt;
+                }
             var boxes = new List<BoxCollider>();
             foreach (Collider c in colliders)
                 if (c is BoxCollider box && !c.destroyed && c.gameObject.registered
