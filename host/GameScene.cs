@@ -159,7 +159,8 @@ public static class GameScene
         }
         for (int i = 0; i < RandomRoomsStops.Length; i++)
         {
-            random.Add(Room("RandomRoom" + (i + 1), RandomRoomsStops[i], false));
+            // A random room's first save point is its marked stop, past the start shelf.
+            random.Add(Room("RandomRoom" + (i + 1), RandomRoomsStops[i], false, false));
         }
         RandomRooms randomRooms = ScriptableObject.CreateInstance<RandomRooms>();
         randomRooms.prefabs = random;
@@ -183,7 +184,7 @@ public static class GameScene
     // A room from its stops: a start shelf under the spawn point, then one stop a kick further
     // each; null stops make the empty room. The finish point stands on the last shelf, where the
     // room ends, so the progress is full there.
-    static RoomDef Room(string name, string stops, bool finish)
+    static RoomDef Room(string name, string stops, bool finish, bool startSave = true)
     {
         GameObject room = Go(name, prefabs);
         Transform t = room.transform;
@@ -193,7 +194,10 @@ public static class GameScene
         if (stops != null)
         {
             Solid("StartShelf", t, x);
-            saves.Add(Go("SavePoint", t, x, Top).transform);
+            if (startSave)
+            {
+                saves.Add(Go("SavePoint", t, x, Top).transform);
+            }
             string last = "";
             foreach (string stop in stops.Split(' ', StringSplitOptions.RemoveEmptyEntries))
             {

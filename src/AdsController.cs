@@ -22,6 +22,7 @@ public class AdsController : MonoBehaviour {
     private InterstitialType interstitialType;
 
     private event Action onRewardedSuccessful;
+    private bool rewardReceived;
 
     public event Action OnRewardedLoaded;
 
@@ -285,6 +286,7 @@ public class AdsController : MonoBehaviour {
         MoPubManager.OnRewardedVideoLoadedEvent += OnRewardedVideoLoadedEvent;
         MoPubManager.OnRewardedVideoFailedEvent += OnRewardedVideoFailedEvent;
         MoPubManager.OnRewardedVideoFailedToPlayEvent += OnRewardedVideoFailedToPlayEvent;
+        MoPubManager.OnRewardedVideoReceivedRewardEvent += OnRewardedVideoReceivedRewardEvent;
         MoPubManager.OnRewardedVideoClosedEvent += OnRewardedVideoClosedEvent;
     }
 
@@ -308,6 +310,7 @@ public class AdsController : MonoBehaviour {
         MoPubManager.OnRewardedVideoLoadedEvent -= OnRewardedVideoLoadedEvent;
         MoPubManager.OnRewardedVideoFailedEvent -= OnRewardedVideoFailedEvent;
         MoPubManager.OnRewardedVideoFailedToPlayEvent -= OnRewardedVideoFailedToPlayEvent;
+        MoPubManager.OnRewardedVideoReceivedRewardEvent -= OnRewardedVideoReceivedRewardEvent;
         MoPubManager.OnRewardedVideoClosedEvent -= OnRewardedVideoClosedEvent;
     }
 
@@ -419,17 +422,22 @@ public class AdsController : MonoBehaviour {
         IsRewardedPlaying = false;
         Invoke("LoadRewardedAd", 3f);
     }
+    private void OnRewardedVideoReceivedRewardEvent(string adUnitId, string label, float amount)
+    {
+        MoPubSDKLog("OnRewardedVideoReceivedRewardEvent: " + adUnitId);
+        rewardReceived = true;
+    }
     private void OnRewardedVideoClosedEvent(string adUnitId)
     {
         MoPubSDKLog("OnRewardedVideoClosedEvent: " + adUnitId);
-        // Fires on every close, so closing the video grants the reward regardless of whether it
-        // was watched through.
-        if (onRewardedSuccessful != null)
+        // Fires on every close; the reward is granted only when the video was watched through.
+        if (rewardReceived && onRewardedSuccessful != null)
         {
             onRewardedSuccessful();
         }
         // Cleared so a later close cannot repeat the reward.
         onRewardedSuccessful = null;
+        rewardReceived = false;
         IsRewardedPlaying = false;
         LoadRewardedAd();
     }

@@ -7,7 +7,7 @@ public class BannerBackResizer : MonoBehaviour {
     {
         // Height of the unsafe strip below the safe area, added so the panel also covers a bottom
         // inset.
-        var bottomPadding = Screen.height - Screen.safeArea.yMax;
+        var bottomPadding = Screen.safeArea.y;
         var deviceBannerSize = GetDeviceBannerSize();
         // Keeps the designed width and only changes height. Example: 50 dp at 320 dpi is 100 px,
         // plus 30 px padding and 1 gives 131.

@@ -66,6 +66,7 @@ public class BreakRightMover : GenericInteractive
 		base.OnDisable();
 		triggered = false;
 		body.rotation = Quaternion.identity;
+		tweenRot.Kill();
 		tweenRot = null;
 	}
 }

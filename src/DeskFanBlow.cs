@@ -18,11 +18,11 @@ public class DeskFanBlow : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        MasterAudio.PlaySound3DAtTransformAndForget("ventilator", transform);
     }
 
     void OnEnable()
     {
+        MasterAudio.PlaySound3DAtTransformAndForget("ventilator", transform);
         windBlowParticles.Play();
     }
 

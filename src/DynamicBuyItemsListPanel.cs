@@ -50,7 +50,7 @@ public class DynamicBuyItemsListPanel : MonoBehaviour, IEnhancedScrollerDelegate
         scroller.scrollerSnapped += ScrollerSnappedDelegate;
         UpdatePageDots();
 
-        if (!GameSettings.Instance.VipModeEnabled)
+        if (!GameSettings.Instance.VipReminderEnabled)
         {
             // Assumes the last dot belongs to the premium page.
             var image = scrollPageDots[scrollPageDots.Count - 1];

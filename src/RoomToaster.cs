@@ -27,8 +27,10 @@ public class RoomToaster : MonoBehaviour
 		firstToast.AddTorque (new Vector3 (-0.01f, 0f, 0f), ForceMode.Impulse);
 		secondToast.AddTorque (new Vector3 (-0.01f, 0f, 0f), ForceMode.Impulse);
 
-		// This yields a bool, which only waits one frame; the fall condition is not waited for.
-		yield return (firstToast.velocity.y < 0f) && (secondToast.velocity.y < 0f);
+		// Waits until both toasts are falling.
+		while ((firstToast.velocity.y >= 0f) || (secondToast.velocity.y >= 0f)) {
+			yield return null;
+		}
 
 		// Moving to Default makes the toasts collide with the player after launch.
 		firstToast.gameObject.layer = LayerMask.NameToLayer ("Default");

@@ -70,9 +70,11 @@ public class ShopBottleItemView : MonoBehaviour, IPointerClickHandler
 
 		if (bottleData.groupType == EBottleGroupType.Premium)
 		{
-			// The VIP icon is never switched off here, so a reused view keeps it after showing a
-			// premium bottle.
 			vipIconImage.gameObject.SetActive (true);
+		}
+		else
+		{
+			vipIconImage.gameObject.SetActive (false);
 		}
 
 		bool isUnlocked = GameData.Instance.IsBottleUnlocked (bottleData.bottleType);
@@ -83,6 +85,10 @@ public class ShopBottleItemView : MonoBehaviour, IPointerClickHandler
 			var bsd = GameData.Instance.GetBottleStateData (bottleData.bottleType);
 			// Shows the ads still needed; if the limit is 5 and 2 ads were watched, it shows x3.
 			adsCountText.text = string.Format ("x{0}", Constants.SHP_ADS_COUNT_FOR_UNLOCK - bsd.adsShowed);
+		}
+		else
+		{
+			adsCountRoot.SetActive (false);
 		}
 		
 		borderImage.gameObject.SetActive (bottleData.bottleType == GameData.Instance.CurrentBottle);

@@ -36,10 +36,10 @@ public class SkateboardMover : MonoBehaviour
 						{
 							MasterAudio.StopAllOfSound("skateboard_rolling");
 						});
+				MasterAudio.PlaySoundAndForget("skateboard_rolling");
 			}
 			// Parenting the bottle makes it ride along. OnTriggerExit detaches it.
 			BottleControl.Instance.transform.parent = thisTransform;
-			MasterAudio.PlaySoundAndForget("skateboard_rolling");
 		}
 	}
 

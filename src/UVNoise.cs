@@ -50,8 +50,8 @@ public class UVNoise : MonoBehaviour
 	{
 		while (true)
 		{
-			smX += smoothScroll.x * Time.deltaTime;
-			smY += smoothScroll.y * Time.deltaTime;
+			smX += smoothScroll.x * frameDelay;
+			smY += smoothScroll.y * frameDelay;
 
 			// Keeps the scroll inside 0 to 1 so the float does not keep growing over long
 			// sessions.

@@ -266,12 +266,12 @@ public class WorldControl : MonoBehaviour
                 if (BottleControl.Instance.transform.position.x > points[pointIndex].position.x)
                 {
                     // If the bottle is behind every save point, pointIndex ends at -1 and the
-                    // index below is out of range.
+                    // room's spawn position is used.
                     break;
                 }
             }
 
-            LastCheckpoint = rooms[roomIndex].savePoints[pointIndex].position;
+            LastCheckpoint = pointIndex < 0 ? rooms[roomIndex].SpawnPointPos : rooms[roomIndex].savePoints[pointIndex].position;
         }
         else
         {

@@ -55,9 +55,15 @@ public class MonetizationTests : GameTest
             }
             Crash();
         }
+        // A video closed before its end rewards nothing.
+        MoPubAndroid.ClosesRewardedEarly = true;
         Click("RewardButton");
         Wait(0.5f);
-        Assert.Equal(1, Count("rewarded"));
+        Assert.Equal(0, GameData.Instance.Gems);
+        MoPubAndroid.ClosesRewardedEarly = false;
+        Click("RewardButton");
+        Wait(0.5f);
+        Assert.Equal(2, Count("rewarded"));
         Assert.Equal("100", Text("GameOverGems"));
         Assert.Equal(100, GameData.Instance.Gems);
         Assert.False(OnScreen("RewardButton"));
@@ -70,6 +76,11 @@ public class MonetizationTests : GameTest
         Assert.True(OnScreen("BannerBack"));
         // 50 dp at 420 dpi, and 1.
         Assert.Equal(132f, Find("BannerBack").GetComponent<RectTransform>().sizeDelta.y);
+        // A phone with a notch of 90 px above and an inset of 60 px below: the banner covers the one below.
+        Screen.safeArea = new Rect(0f, 60f, 1080f, 1770f);
+        Restart();
+        Screen.safeArea = new Rect(0f, 0f, 1080f, 1920f);
+        Assert.Equal(192f, Find("BannerBack").GetComponent<RectTransform>().sizeDelta.y);
         // The first interstitial waits for 25 s of play (AdDelay).
         Crash();
         Assert.Equal(0, Count("interstitial"));

@@ -196,14 +196,15 @@ public class PlayTests : GameTest
         Assert.Equal(saves[3], Revive(World.Rooms[2].SpawnPointPos.x + 1f));
 
         // Random level 3: RandomRoom3, RandomRoom1, RandomRoom3, RandomRoom2 between the empty room
-        // and the finish room.
+        // and the finish room; a random room's first save point stands past its spawn point, where
+        // a bottle behind it revives.
         GameData.Instance.CurrentLevel = 3;
         GameManager.Instance.StartLevel();
         Assert.Equal(7, World.Rooms.Count);
         RoomDef third = World.Rooms[3];
         Assert.Equal(third.SpawnPointPos.x, Revive(third.SpawnPointPos.x + 0.5f));
-        Assert.Equal(World.Rooms[2].savePoints[1].position.x, Revive(third.SpawnPointPos.x - 0.5f));
-        Assert.Equal(third.savePoints[1].position.x, Revive(third.EndPointPos.x - 0.1f));
+        Assert.Equal(World.Rooms[2].savePoints[0].position.x, Revive(third.SpawnPointPos.x - 0.5f));
+        Assert.Equal(third.savePoints[0].position.x, Revive(third.EndPointPos.x - 0.1f));
     }
 
     float Revive(float x)

@@ -126,12 +126,17 @@ public class WorldTests : GameTest
         Kick();
         MeshRenderer microwave = Find("Microwave").GetComponent<MeshRenderer>();
         Assert.Equal("MicrowaveOn", microwave.sharedMaterial.name);
-        Kick();
-        Assert.Equal("MicrowaveOff", microwave.sharedMaterial.name);
+        // The toasts pop up meeting nothing, and collide once they fall.
+        Click("PlayBackdrop");
+        Wait(1f);
         Assert.False(toastBody.isKinematic);
-        Assert.Equal(LayerMask.NameToLayer("Default"), toast.gameObject.layer);
+        Assert.True(toastBody.velocity.y > 0f);
+        Assert.Equal(LayerMask.NameToLayer("IgnoreCollision"), toast.gameObject.layer);
         Assert.True(toast.localPosition.y > toastAt.y);
+        Wait(0.3f);
+        Assert.Equal("MicrowaveOff", microwave.sharedMaterial.name);
         Kick();
+        Assert.Equal(LayerMask.NameToLayer("Default"), toast.gameObject.layer);
         Assert.True(toast.localPosition.y < toastAt.y); // it came back down
         Assert.Equal(new[] { "Loudspeaker" }, Find("Loudspeaker").GetComponent<Animator>().Triggers);
         Assert.Contains(MasterAudio.Playing, s => s.StartsWith("loudspeaker_"));
@@ -174,13 +179,16 @@ public class WorldTests : GameTest
         Kick();
         Assert.Equal("LEVEL COMPLETED!", Text("GameOverHeader"));
 
-        // Put away (as a pool would), the room's objects are as new.
+        // Put away (as a pool would), the room's objects are as new, and stay so when it is back.
         WorldControl.Instance.Rooms[1].gameObject.SetActive(false);
         Assert.Equal(toastAt, toast.localPosition);
         Assert.True(toastBody.isKinematic);
         Assert.Equal(Vector3.zero, toastBody.velocity);
         Assert.Equal(LayerMask.NameToLayer("IgnoreCollision"), toast.gameObject.layer);
         Assert.Equal("LampOff", lamp.sharedMaterial.name);
+        Assert.Equal(Quaternion.identity, breaking.rotation);
+        WorldControl.Instance.Rooms[1].gameObject.SetActive(true);
+        Wait(3f);
         Assert.Equal(Quaternion.identity, breaking.rotation);
     }
 

@@ -10,10 +10,13 @@ public static class MoPubAndroid
 
     static MoPubAndroid()
     {
-        PlayerLoop.Resetting += () => { IsSdkInitialized = false; ready.Clear(); banners.Clear(); shown.Clear(); };
+        PlayerLoop.Resetting += () => { IsSdkInitialized = false; ClosesRewardedEarly = false; ready.Clear(); banners.Clear(); shown.Clear(); };
     }
 
     public static bool IsSdkInitialized { get; private set; }
+
+    // Set by a test: the player closes each rewarded video before its end, so no reward comes.
+    public static bool ClosesRewardedEarly { get; set; }
 
     // The kinds of ad shown so far, in order: "banner", "interstitial", "rewarded".
     public static IReadOnlyList<string> Shown { get { return shown; } }
@@ -97,12 +100,21 @@ public static class MoPubAndroid
         return new List<MoPubBase.Reward>();
     }
 
-    // The player watches the whole video: the closed event comes next frame (the scripts grant the reward on it).
+    // Next frame the player has watched the whole video (the reward event, then the closed one), or closed it early.
     public static void ShowRewardedVideo(string adUnitId, string customData)
     {
         if (Show("rewarded", adUnitId))
         {
-            PlayerLoop.Schedule(() => MoPubManager.RewardedVideoClosed(adUnitId));
+            bool watched = !ClosesRewardedEarly;
+            PlayerLoop.Schedule(() =>
+            {
+                if (watched)
+                {
+                    // No reward is set up for the unit (GetAvailableRewards lists none): no label, no amount.
+                    MoPubManager.RewardedVideoReceivedReward(adUnitId, "", 0f);
+                }
+                MoPubManager.RewardedVideoClosed(adUnitId);
+            });
         }
     }
 

@@ -17,6 +17,7 @@ public static class MoPubManager
     public static event Action<string> OnRewardedVideoLoadedEvent;
     public static event Action<string, string> OnRewardedVideoFailedEvent;
     public static event Action<string, string> OnRewardedVideoFailedToPlayEvent;
+    public static event Action<string, string, float> OnRewardedVideoReceivedRewardEvent;
     public static event Action<string> OnRewardedVideoClosedEvent;
 
     static MoPubManager()
@@ -36,6 +37,7 @@ public static class MoPubManager
             OnRewardedVideoLoadedEvent = null;
             OnRewardedVideoFailedEvent = null;
             OnRewardedVideoFailedToPlayEvent = null;
+            OnRewardedVideoReceivedRewardEvent = null;
             OnRewardedVideoClosedEvent = null;
         };
     }
@@ -45,5 +47,6 @@ public static class MoPubManager
     internal static void InterstitialLoaded(string adUnitId) { OnInterstitialLoadedEvent?.Invoke(adUnitId); }
     internal static void InterstitialDismissed(string adUnitId) { OnInterstitialDismissedEvent?.Invoke(adUnitId); }
     internal static void RewardedVideoLoaded(string adUnitId) { OnRewardedVideoLoadedEvent?.Invoke(adUnitId); }
+    internal static void RewardedVideoReceivedReward(string adUnitId, string label, float amount) { OnRewardedVideoReceivedRewardEvent?.Invoke(adUnitId, label, amount); }
     internal static void RewardedVideoClosed(string adUnitId) { OnRewardedVideoClosedEvent?.Invoke(adUnitId); }
 }
