@@ -79,7 +79,7 @@ public class MonetizationTests : GameTest
         // A phone with a notch of 90 px above and an inset of 60 px below: the banner covers the one below.
         Screen.safeArea = new Rect(0f, 60f, 1080f, 1770f);
         Restart();
-        Screen.safeArea = new Rect(0f, 0f, 1080f, 1920f);
+        Screen.safeArea = new Rect(0f, 0f, Screen.width, Screen.height);
         Assert.Equal(192f, Find("BannerBack").GetComponent<RectTransform>().sizeDelta.y);
         // The first interstitial waits for 25 s of play (AdDelay).
         Crash();

@@ -48,7 +48,7 @@ namespace UnityEngine
         public static int height { get { return 1920; } }
         public static float dpi { get { return 420f; } }
         // The whole screen, unless a test gives the device a notch or a home-indicator inset.
-        public static Rect safeArea { get; set; } = new Rect(0f, 0f, 1080f, 1920f);
+        public static Rect safeArea { get; set; } = new Rect(0f, 0f, width, height);
         public static Resolution currentResolution
         {
             get { return new Resolution { width = width, height = height, refreshRate = 60 }; }
