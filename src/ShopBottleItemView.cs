@@ -83,7 +83,7 @@ public class ShopBottleItemView : MonoBehaviour, IPointerClickHandler
 		{
 			adsCountRoot.SetActive (!isUnlocked);
 			var bsd = GameData.Instance.GetBottleStateData (bottleData.bottleType);
-			// Shows the ads still needed; if the limit is 5 and 2 ads were watched, it shows x3.
+			// Shows the ads still needed; with the limit of 4 and 1 ad watched, it shows x3.
 			adsCountText.text = string.Format ("x{0}", Constants.SHP_ADS_COUNT_FOR_UNLOCK - bsd.adsShowed);
 		}
 		else

@@ -49,7 +49,7 @@ public class ShopScreen : WindowUI
         // A random unlock costs 1000 gems. The button is disabled when the balance is lower or the
         // panel has no locked bottle to pick. Rewind before pause returns the attention tween to
         // its start pose.
-        if (GameData.Instance.Gems < 1000 || !dynamicBuyItemsListPanel.CanGetRandomBottleForUnlock())
+        if (GameData.Instance.Gems < Constants.SHP_MONEY_FOR_RANDOM_UNLOCK || !dynamicBuyItemsListPanel.CanGetRandomBottleForUnlock())
         {
             unlockRandomButton.interactable = false;
             unlockRandomButtonDisable.SetActive(true);
@@ -95,7 +95,7 @@ public class ShopScreen : WindowUI
 			// The 1000-gem price is gated only by the button's interactable state. The unlock,
 			// deduction and save happen together.
 			GameData.Instance.SetIsUnlockedBottle(bottleType, true);
-			GameData.Instance.DeductGems(1000);
+			GameData.Instance.DeductGems(Constants.SHP_MONEY_FOR_RANDOM_UNLOCK);
 			GameData.Instance.Save();
 			dynamicBuyItemsListPanel.UpdateBottle(bottleType);
         }
