@@ -28,7 +28,7 @@ public class CameraFollow : MonoBehaviour
 	{
 		if (offsetByAspect)
 		{
-			float screenAspect = ((float)Screen.height / (float)Screen.width);
+			float screenAspect = (float)Screen.height / Screen.width;
 			float targetAspect = (sourceAspect.y / sourceAspect.x) / screenAspect;
 			offset = offset * targetAspect;
 		}

@@ -14,13 +14,13 @@ public class CameraFovAdjuster : MonoBehaviour
 
 	void Start()
 	{
-		var referenceAspect = (float)defaultWidth / (float)defaultHeight;
+		var referenceAspect = (float)defaultWidth / defaultHeight;
 
 		var vFovRads = defaultFov * Mathf.Deg2Rad;
 
 		hFovRads = 2 * Mathf.Atan(Mathf.Tan(vFovRads / 2) * referenceAspect);
 
-		var currentAspect = (float)Screen.width / (float)Screen.height;
+		var currentAspect = (float)Screen.width / Screen.height;
 
 		var vNewFovRads = 2 * Mathf.Atan(Mathf.Tan(hFovRads / 2) / currentAspect);
 

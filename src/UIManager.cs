@@ -153,7 +153,7 @@ public class UIManager : MonoBehaviour
             Debug.LogFormat("" + Screen.currentResolution);
             Debug.LogFormat(Screen.width + "   " + Screen.height);
             // Read once at startup; a later change in resolution or orientation is not picked up.
-            currentAspectRatio = (float)Screen.height/(float)Screen.width;
+            currentAspectRatio = (float)Screen.height/Screen.width;
 		}
     }
 
